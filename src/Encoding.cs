@@ -35,7 +35,7 @@ namespace ZwBase
         /// Compared only as these four bytes; UTF-7 marks with other fourth bytes fall through to
         /// ASCII.
         /// </summary>
-        public static readonly byte[] UTF7BOM = {0x2B, 0x41, 0x44, 0x77};
+        public static readonly byte[] UTF7BOM = {0x2B, 0x2F, 0x76, 0x38};
 
         public int CompareTo(object target)
         {

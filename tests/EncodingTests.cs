@@ -12,6 +12,7 @@ namespace ZwBase.Tests
         [InlineData(new byte[] {0xFE, 0xFF}, Encoding.eEncoding.beUTF16)]
         [InlineData(new byte[] {0xFF, 0xFE, 0x00, 0x00, 0x41}, Encoding.eEncoding.leUTF32)]
         [InlineData(new byte[] {0x00, 0x00, 0xFE, 0xFF}, Encoding.eEncoding.beUTF32)]
+        [InlineData(new byte[] {0x2B, 0x2F, 0x76, 0x38, 0x2D, 0x48, 0x69}, Encoding.eEncoding.UTF7)]
         [InlineData(new byte[] {0x48, 0x65, 0x6C, 0x6C, 0x6F}, Encoding.eEncoding.ASCII)]
         public void GetStreamEncodingTellsTheMarkAndRewinds(byte[] bytes, Encoding.eEncoding expected)
         {
