@@ -56,8 +56,7 @@ namespace ZwBase
 
         public override bool Equals(object obj)
         {
-            // A null or non-Encoding argument throws from CompareTo instead of returning false.
-            return this.CompareTo(obj) == 0;
+            return obj is Encoding && this.CompareTo(obj) == 0;
         }
 
         public override string ToString()
@@ -88,9 +87,7 @@ namespace ZwBase
 
         public override int GetHashCode()
         {
-            // Uses reference identity, so LittleEndianUTF16 and Unicode are Equal yet can hash
-            // differently; hashed collections may treat them as distinct keys.
-            return base.GetHashCode ();
+            return m_enum.GetHashCode();
         }
 
         public static eEncoding GetStreamEncoding(Stream stream)

@@ -37,6 +37,10 @@ namespace ZwBase.Tests
         {
             Assert.True(Encoding.Unicode == Encoding.LittleEndianUTF16);
             Assert.True(Encoding.UTF8 != Encoding.ASCII);
+            Assert.False(Encoding.UTF8 == null);
+            Assert.True(Encoding.UTF8 != null);
+            Assert.False(Encoding.UTF8.Equals(null));
+            Assert.Equal(Encoding.LittleEndianUTF16.GetHashCode(), Encoding.Unicode.GetHashCode());
             Assert.True(Encoding.ASCII.CompareTo(Encoding.UTF8) < 0);
             Assert.True(Encoding.BigEndianUTF32.CompareTo(Encoding.BigEndianUTF16) > 0);
             Assert.Throws<ArgumentException>(() => Encoding.UTF8.CompareTo("UTF-8"));
