@@ -46,7 +46,7 @@ namespace ZwBase
                 throw new System.ArgumentException("target is not ZwBase.Encoding type");
             // Orders by enum value; LittleEndianUTF16 and Unicode compare equal because they share
             // a value.
-            return (int)m_enum-(int)c.m_enum;
+            return m_enum-c.m_enum;
         }
 
         private Encoding(eEncoding v) 

@@ -151,7 +151,7 @@ namespace ZwBase
             // Relies on the enum order Ignorable, Recoverable, fatal: the two lower levels are
             // logged quietly and the caller continues, while fatal goes to Emerge and lets the
             // media pick the result.
-            if((int)this.Level <= (int)FaultLevel.Recoverable)
+            if(this.Level <= FaultLevel.Recoverable)
             {
                 this.Log(media);
                 return ExceptionResult.Ignore;
